@@ -80,19 +80,19 @@ namespace StrangeChip{
             {
                 return true;
             }
-            Building_Bed building_Bed = RestUtility.CurrentBed(pawn);
+            Building_Bed bed = RestUtility.CurrentBed(pawn);
             // No bed or a single-slot bed means no partner, and vanilla is skipped.
-            if (building_Bed == null || building_Bed.SleepingSlotsCount <= 1)
+            if (bed == null || bed.SleepingSlotsCount <= 1)
             {
                 __result = null;
                 return false;
             }
             // Only the first other occupant is returned; any further sleepers are ignored.
-            foreach (Pawn pawn2 in building_Bed.CurOccupants)
+            foreach (Pawn occupant in bed.CurOccupants)
             {
-                if (pawn2 != pawn)
+                if (occupant != pawn)
                 {
-                    __result = pawn2;
+                    __result = occupant;
                     return false;
                 }
             }
