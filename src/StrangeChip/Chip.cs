@@ -28,10 +28,10 @@ namespace StrangeChip{
                 return true;
             }
 
-            bool hasHediff1 = pawn.health.hediffSet.HasHediff(hediffDef);
-            bool hasHediff2 = otherPawn.health.hediffSet.HasHediff(hediffDef);
+            bool pawnHasChip = pawn.health.hediffSet.HasHediff(hediffDef);
+            bool otherPawnHasChip = otherPawn.health.hediffSet.HasHediff(hediffDef);
 
-            if ((hasHediff1||hasHediff2) && pawn.def == otherPawn.def && pawn != otherPawn)
+            if ((pawnHasChip||otherPawnHasChip) && pawn.def == otherPawn.def && pawn != otherPawn)
             { 
                 __result = 1f; // 强制最大幅度提升求爱质量
                 return false; // 拦截原执行逻辑
